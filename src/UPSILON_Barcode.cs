@@ -57,7 +57,7 @@ namespace UPSILON_Barcode
 
                     if (image.Width < image.Height)
                     {
-                        scale = image.Height / pageHeight;
+                        scale = pageHeight / image.Height;
                     }
 
                     float tmpWidth = pageWidth;
