@@ -57,10 +57,10 @@ namespace UPSILON_Barcode
 
                     if (image.Width < image.Height)
                     {
-                        scale = pageHeight / image.Height;
+                        scale = Math.Min(pageHeight / image.Height, pageWidth / image.Width);
                     }
 
-                    float tmpWidth = pageWidth;
+                    float tmpWidth = image.Width * scale;
                     float tmpHeight = image.Height * scale;
 
                     e.Graphics.DrawImage(image, margin, margin, tmpWidth, tmpHeight);
@@ -69,9 +69,10 @@ namespace UPSILON_Barcode
                 pd.Print();    
                 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                
+                Console.Error.WriteLine(ex.Message);
+                Environment.Exit(1);
             }
                       
         }

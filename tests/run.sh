@@ -15,7 +15,7 @@ print() {
   mapfile -t pdfs < <(find "$HOME/PDF" -name '*.pdf' -newer "$stamp" 2>/dev/null)
 }
 size() { pdfinfo "$1" | sed -n 's/^Page size: *\([0-9.]* x [0-9.]*\) pts.*/\1/p'; }
-image() { pdfimages -list "$1" | awk 'NR == 3 { print $4 "x" $5, $14 }'; }
+image() { pdfimages -list "$1" | awk 'NR == 3 { print $4 "x" $5, $13, $14 }'; }
 
 print barcode tests/barcode.png 2 A5
 check "$code ${#pdfs[@]}" "0 2" "job: exit code and PDFs"
@@ -28,11 +28,11 @@ print barcode tests/barcode.png 1 NoSuchPaper
 check "${#pdfs[@]} $(size "${pdfs[0]}")" "1 595 x 841" "unknown paper: the default A4"
 
 print barcode tests/tall.png 1 A5
-read -r dims ppi < <(image "${pdfs[0]}"); height=$((1500 * 72 / ${ppi:-1}))
-check "$dims $((height <= 594 && height > 560))" "500x1500 1" "tall image: drawn height fits A5"
+read -r dims xppi ppi < <(image "${pdfs[0]}"); height=$((1500 * 72 / ${ppi:-1}))
+check "$dims $((height <= 594 && height > 560)) $xppi" "500x1500 1 $ppi" "tall image: drawn height fits A5, aspect kept"
 
 print NoSuchPrinter tests/barcode.png 1 A5
-check "$code ${#pdfs[@]}" "0 0" "unknown printer: exit code and PDFs"
+check "$code ${#pdfs[@]}" "1 0" "unknown printer: exit code and PDFs"
 
 echo "$passed passed, $failed failed"
 [ "$failed" = 0 ]
