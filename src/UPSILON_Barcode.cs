@@ -50,12 +50,11 @@ namespace UPSILON_Barcode
                     float pageWidth = e.PageBounds.Width - 2 * margin;
                     float pageHeight = e.PageBounds.Height - 2 * margin;
 
-                    if (!(image.Width < image.Height))
+                    if (image.Width >= image.Height)
                     {
                         scale = pageWidth / image.Width;
                     }
-
-                    if (image.Width < image.Height)
+                    else
                     {
                         scale = Math.Min(pageHeight / image.Height, pageWidth / image.Width);
                     }
